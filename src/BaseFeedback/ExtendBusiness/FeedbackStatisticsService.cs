@@ -132,7 +132,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                         break;
 
                 }
-                // The grouping key is StatusObj, not the Status field that the switch assigns.
+                // The grouping key StatusObj is the enum view of the Status that the switch assigns.
                 return x;
             }).GroupBy(x => new { x.StatusObj })
                     .Select(x => new FeedbackStatisticalByStatus
@@ -217,7 +217,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             }
                             else
                             {
-                                worksheet.Range[$"B{i + 6}"].Text = "Chưa gán lĩnh vực";
+                                worksheet.Range[$"B{i + 6}"].Text = "Chưa gán đơn vị";
                                 worksheet.Range[$"B{i + 6}"].CellStyle.Font.Color = ExcelKnownColors.Red;
                             }
                             worksheet.Range[$"C{i + 6}"].Number = listData[i].TotalRecords;
@@ -365,7 +365,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             }
                             else
                             {
-                                worksheet.Range[$"B{i + 6}"].Text = "Chưa gán đơn vị";
+                                worksheet.Range[$"B{i + 6}"].Text = "Chưa gán lĩnh vực";
                                 worksheet.Range[$"B{i + 6}"].CellStyle.Font.Color = ExcelKnownColors.Red;
                             }
                             worksheet.Range[$"C{i + 6}"].Number = listData[i].TotalRecords;
