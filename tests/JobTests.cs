@@ -92,7 +92,7 @@ namespace GALREVAN.BaseFeedback.Tests
         [Fact]
         public async Task ExportByUnitNamesUnitsAndMarksReportsWithoutOne()
         {
-            await SaveReports(ModuleHost.Report("1", objectId: ModuleHost.Commune.ToString()), ModuleHost.Report("2", objectId: ModuleHost.Commune.ToString()), ModuleHost.Report("3"), ModuleHost.Report("4", objectId: Guid.NewGuid().ToString()));
+            await SaveReports(ModuleHost.Report("1", objectId: ModuleHost.Commune.ToString()), ModuleHost.Report("2", objectId: ModuleHost.Commune.ToString()), ModuleHost.Report("3"), ModuleHost.Report("4", objectId: "ffffffff-ffff-ffff-ffff-ffffffffffff"));
 
             var sheet = Sheet(await _host.Get<IFeedbackStatisticsService>().ExportExcelStatisticalByObject(ModuleHost.ApplicationId, "Nguyễn Văn An", _december));
 
