@@ -154,6 +154,17 @@ namespace GALREVAN.BaseFeedback.Tests
         }
 
         [Fact]
+        public async Task StatusRecordReportNamesTheFieldOrTheUnitWithoutTheOther()
+        {
+            await SaveReports(ModuleHost.Report("Cống tắc", category: ModuleHost.Traffic.ToString()), ModuleHost.Report("Rác thải", objectId: ModuleHost.District.ToString()));
+
+            var sheet = Sheet(await _host.Get<IFeedbackStatisticsService>().ExportExcelsReport(ModuleHost.ApplicationId, "Nguyễn Văn An", _december, "Status"));
+
+            var rows = new[] { 6, 7 }.Select(row => (sheet.Cell($"B{row}").GetString(), sheet.Cell($"H{row}").GetString(), sheet.Cell($"I{row}").GetString()));
+            Assert.Equal(new[] { ("Cống tắc", "Giao thông", ""), ("Rác thải", "", "Huyện Đông Sơn") }, rows.OrderBy(x => x.Item1));
+        }
+
+        [Fact]
         public async Task TheStartRunsEveryJobOnTheSampleInput()
         {
             var outputFolder = Directory.CreateTempSubdirectory().FullName;

@@ -158,12 +158,12 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             var memoryStream = new MemoryStream();
             // Đường dẫn template
             string varWebRootPath = _environment.WebRootPath;
-            // Every call uses the same working-copy path, and File.Copy overwrites it. The copy is
-            // deleted before the method returns. Exports of the same kind that run at the same
-            // time therefore share one file on disk.
+            // Every call copies the template to its own working file, named with a new Guid, so
+            // exports that run at the same time do not share a file. The copy is deleted before
+            // the method returns.
             var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_don_vi.xlsx");
             // Đường dẫn file mới
-            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_don_vi_virtual.xlsx");
+            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_don_vi_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
             File.Copy(tempFilePath, newFilePath, true);
             // Khởi tạo excel engine
@@ -321,7 +321,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             string varWebRootPath = _environment.WebRootPath;
             var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_linh_vuc.xlsx");
             // Đường dẫn file mới
-            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_linh_vuc_virtual.xlsx");
+            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_linh_vuc_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
             File.Copy(tempFilePath, newFilePath, true);
             // Khởi tạo excel engine
@@ -442,7 +442,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             string varWebRootPath = _environment.WebRootPath;
             var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_trang_thai.xlsx");
             // Đường dẫn file mới
-            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_trang_thai_virtual.xlsx");
+            var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_trang_thai_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
             File.Copy(tempFilePath, newFilePath, true);
             // Khởi tạo excel engine
@@ -461,8 +461,8 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 IStyle styleFontTimesNewRoman = CreateStyleFontTimesNewRoman(workbook);
                 // Tiêu đề
                 worksheet.Range["A1"].Text = querymodel.FromDate != null && querymodel.ToDate != null ? $"THỐNG KÊ SỐ LƯỢNG PHẢN ÁNH THEO TRẠNG THÁI TỪ NGÀY {querymodel.FromDate.Value:dd/MM/yyyy} ĐẾN NGÀY {querymodel.ToDate.Value:dd/MM/yyyy} " : "THỐNG KÊ SỐ LƯỢNG PHẢN ÁNH THEO TRẠNG THÁI  ";
-                worksheet.Range["B1"].CellStyle = styleFontTimesNewRoman;
-                worksheet.Range["B1"].CellStyle.Font.Bold = true;
+                worksheet.Range["A1"].CellStyle = styleFontTimesNewRoman;
+                worksheet.Range["A1"].CellStyle.Font.Bold = true;
                 // With no groups, the sheet keeps only the title. No total and no signature block
                 // are written.
                 if (listData != null && listData.Any())
@@ -507,9 +507,9 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                     // in column C. It stays clear of the data while there are at most six groups,
                     // in rows 6 to 11.
                     worksheet.Range["C12"].Text = $"Bình Mộc, ngày {dateTimeExportEnd:dd} tháng {dateTimeExportEnd:MM} năm {dateTimeExportEnd.Year}";
+                    worksheet.Range["C12"].CellStyle = styleFontTimesNewRoman;
                     worksheet.Range["C12"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                     worksheet.Range["C13"].Text = "Người xuất báo cáo";
-                    worksheet.Range["C12"].CellStyle = styleFontTimesNewRoman;
                     worksheet.Range["C13"].CellStyle.Font.Bold = true;
                     worksheet.Range["C13"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                     worksheet.Range["C14"].Text = userFullName;
@@ -559,7 +559,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             if (typeReport.Equals("Object"))
             {
                 tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_don_vi.xlsx");
-                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_don_vi_virtual.xlsx");
+                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_don_vi_virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "ĐƠN VỊ";
                 // The per-unit and per-field templates use a single column H for the unit or the
                 // field, and so put the status in column I.
@@ -568,14 +568,14 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             else if (typeReport.Equals("Category"))
             {
                 tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_linh_vuc.xlsx");
-                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_linh_vuc_virtual.xlsx");
+                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_linh_vuc_virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "LĨNH VỰC";
                 ColumnTypeStatus = "I";
             }
             else if (typeReport.Equals("Status"))
             {
                 tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_trang_thai.xlsx");
-                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_trang_thai.virtual.xlsx");
+                newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_trang_thai.virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "TRẠNG THÁI";
                 ColumnTypeStatus = "J";
             }
@@ -617,9 +617,8 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             worksheet.Range[$"A{i + 6}"].Number = i + 1;
                             worksheet.Range[$"A{i + 6}"].CellStyle = styleTableRow;
                             worksheet.Range[$"A{i + 6}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;// Center text in column A
-                            // Subject is converted with ToString, so a null Subject throws and the
-                            // whole export returns null.
-                            worksheet.Range[$"B{i + 6}"].Text = listData[i].Subject.ToString();
+                            // A null Subject leaves the cell empty.
+                            worksheet.Range[$"B{i + 6}"].Text = listData[i].Subject?.ToString();
                             worksheet.Range[$"B{i + 6}"].CellStyle = styleTableRow;
                             // The column widths are set on every row, and the last value set wins.
                             worksheet.Range[$"B{i + 6}"].ColumnWidth = 40d;
@@ -686,7 +685,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             }
                             else if (typeReport.Equals("Status"))
                             {
-                                if (!string.IsNullOrWhiteSpace(listData[i].ObjectId) && !string.IsNullOrWhiteSpace(listData[i].Category))
+                                if (!string.IsNullOrWhiteSpace(listData[i].Category))
                                 {
                                     worksheet.Range[$"H{i + 6}"].Text = listAllCategory.FirstOrDefault(x => x.Id == Guid.Parse(listData[i].Category))?.Name;
                                 }
@@ -694,7 +693,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                                 {
                                     worksheet.Range[$"H{i + 6}"].Text = "";
                                 }
-                                if (!string.IsNullOrWhiteSpace(listData[i].Category) && !string.IsNullOrWhiteSpace(listData[i].ObjectId))
+                                if (!string.IsNullOrWhiteSpace(listData[i].ObjectId))
                                 {
                                     worksheet.Range[$"I{i + 6}"].Text = listOrganization.FirstOrDefault(x => x.Id == Guid.Parse(listData[i].ObjectId))?.Name;
                                 }
