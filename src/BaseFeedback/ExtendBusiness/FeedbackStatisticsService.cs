@@ -3,6 +3,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using GALREVAN.BaseCategory.Business;
 using GALREVAN.BaseFeedback.ExtendBusiness.Statistical.Models;
+using GALREVAN.BaseService.Business;
+using GALREVAN.BaseService.Business.ViewModels;
 using GALREVAN.BaseService.Entities;
 using GALREVAN.Framework.Entities.Enums;
 using GALREVAN.Framework.Entities.Metadata;
@@ -21,7 +23,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
     /// </summary>
     public class FeedbackStatisticsService : IFeedbackStatisticsService
     {
-        private readonly GALREVAN.BaseService.Business.IFeedbackService _feedbackService;
+        private readonly IFeedbackService _feedbackService;
         private readonly IBaseCategoryService _baseCategoryService;
         private readonly IWebHostEnvironment _environment;
         /// <summary>
@@ -34,7 +36,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// against a feedback record's ObjectId.
         /// </summary>
         private const string OrganizationType = "organization-type";
-        public FeedbackStatisticsService(GALREVAN.BaseService.Business.IFeedbackService feedbackService, IBaseCategoryService baseCategoryService, IWebHostEnvironment environment)
+        public FeedbackStatisticsService(IFeedbackService feedbackService, IBaseCategoryService baseCategoryService, IWebHostEnvironment environment)
         {
             _feedbackService = feedbackService;
             _baseCategoryService = baseCategoryService;
@@ -46,7 +48,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="applicationId"></param>
         /// <param name="queryModel"></param>
         /// <returns></returns>
-        public IEnumerable<FeedbackStatisticalByObject> GetAllStatisticalByObject(Guid applicationId, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel)
+        public IEnumerable<FeedbackStatisticalByObject> GetAllStatisticalByObject(Guid applicationId, FeedbackQueryModel queryModel)
         {
             // The records are loaded into a list and grouped in memory. Each status count covers
             // only the statuses named in its filter. TotalRecords counts every record in the
@@ -80,7 +82,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="applicationId"></param>
         /// <param name="queryModel"></param>
         /// <returns></returns>
-        public IEnumerable<FeedbackStatisticalByCategory> GetAllStatisticalByCategory(Guid applicationId, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel)
+        public IEnumerable<FeedbackStatisticalByCategory> GetAllStatisticalByCategory(Guid applicationId, FeedbackQueryModel queryModel)
         {
             // This uses the same status buckets as the per-unit statistics, so the two exports
             // show matching columns. A record with a blank Category forms its own group.
@@ -109,7 +111,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="applicationId"></param>
         /// <param name="queryModel"></param>
         /// <returns></returns>
-        public IEnumerable<FeedbackStatisticalByStatus> GetAllStatisticalByStatus(Guid applicationId, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel)
+        public IEnumerable<FeedbackStatisticalByStatus> GetAllStatisticalByStatus(Guid applicationId, FeedbackQueryModel queryModel)
         {
             // The records are changed in place inside a lazy Select, so the switch runs only when
             // the result is enumerated. The mapping is safe to repeat, because no target value is
@@ -150,7 +152,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="userFullName"></param>
         /// <param name="queryModel"></param>
         /// <returns></returns>
-        public async Task<MemoryStream> ExportExcelStatisticalByObject(Guid applicationId, string userFullName, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel)
+        public async Task<MemoryStream> ExportExcelStatisticalByObject(Guid applicationId, string userFullName, FeedbackQueryModel queryModel)
         {
             // ToList makes the query run once, and Count is then used for both the row positions
             // and the signature block.
@@ -311,7 +313,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="userFullName"></param>
         /// <param name="queryModel"></param>
         /// <returns></returns>
-        public async Task<MemoryStream> ExportExelsStatisticalByCategory(Guid applicationId, string userFullName, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel)
+        public async Task<MemoryStream> ExportExelsStatisticalByCategory(Guid applicationId, string userFullName, FeedbackQueryModel queryModel)
         {
             // This follows the same flow as the per-unit export, but with subject-field groups and
             // the subject-field template.
@@ -433,7 +435,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="userFullName"></param>
         /// <param name="querymodel"></param>
         /// <returns></returns>
-        public MemoryStream ExportExcelsStatisticalByStatus(Guid applicationId, string userFullName, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel querymodel)
+        public MemoryStream ExportExcelsStatisticalByStatus(Guid applicationId, string userFullName, FeedbackQueryModel querymodel)
         {
             // Enumerating here runs the in-place status merge from GetAllStatisticalByStatus.
             var listData = GetAllStatisticalByStatus(applicationId, querymodel).ToList();
@@ -541,7 +543,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         /// <param name="queryModel"></param>
         /// <param name="typeReport"></param>
         /// <returns></returns>
-        public async Task<MemoryStream> ExportExcelsReport(Guid applicationId, string userFullName, GALREVAN.BaseService.Business.ViewModels.FeedbackQueryModel queryModel, string typeReport)
+        public async Task<MemoryStream> ExportExcelsReport(Guid applicationId, string userFullName, FeedbackQueryModel queryModel, string typeReport)
         {
             // This lists the individual records, not grouped counts, one row each, so the report
             // grows with the number of matching records.

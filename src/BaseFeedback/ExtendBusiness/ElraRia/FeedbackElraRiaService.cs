@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using GALREVAN.BaseService.Business;
 using GALREVAN.BaseService.DB;
 using GALREVAN.BaseService.Entities;
+using GALREVAN.Framework.Entities.Enums;
 using GALREVAN.Framework.Services.Cache;
 
 namespace GALREVAN.BaseFeedback.ExtendBusiness.ElraRia
@@ -108,14 +109,14 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness.ElraRia
                     // An agency already chosen on an in-process report with a category is kept.
                     // Only the processing record is created, and it names the agency when its Id
                     // matches ObjectId.
-                    if (feedback.Status == (int)Framework.Entities.Enums.StatusEnum.INPROCESS && !string.IsNullOrEmpty(feedback.Category) && !string.IsNullOrEmpty(feedback.ObjectId))
+                    if (feedback.Status == (int)StatusEnum.INPROCESS && !string.IsNullOrEmpty(feedback.Category) && !string.IsNullOrEmpty(feedback.ObjectId))
                     {
                         var choosenItem = listOrgType?.FirstOrDefault(x => x.Id.ToString().Equals(feedback.ObjectId));
                         feedback.FeedbackProcesses = new List<FeedbackProcess> {
                                 new FeedbackProcess {
                                     Id = Guid.NewGuid(),
                                     UserInfo = choosenItem?.Name,
-                                    StatusObj = Framework.Entities.Enums.StatusEnum.INPROCESS,
+                                    StatusObj = StatusEnum.INPROCESS,
                                     Content = choosenItem != null ? "Hệ thống đã tự động chuyển phản ánh tới đơn vị " + choosenItem?.Name : "Hệ thống đã tự động chuyển phản ánh tới đơn vị xử lý",
                                     ProcessTime = DateTime.UtcNow
                                 }
@@ -127,7 +128,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness.ElraRia
                         {
                             Id = Guid.NewGuid(),
                             UserInfo = selectedItem.Name,
-                            StatusObj = Framework.Entities.Enums.StatusEnum.INPROCESS,
+                            StatusObj = StatusEnum.INPROCESS,
                             Content = "Hệ thống đã tự động chuyển phản ánh tới đơn vị " + selectedItem.Name,
                             ProcessTime = DateTime.UtcNow
                         };
@@ -135,7 +136,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness.ElraRia
                         // against when a report arrives already routed.
                         feedback.ObjectId = selectedItem.Id.ToString();
                         feedback.ObjectCode = selectedItem.Code;
-                        feedback.Status = (int)Framework.Entities.Enums.StatusEnum.INPROCESS;
+                        feedback.Status = (int)StatusEnum.INPROCESS;
                         feedback.FeedbackProcesses = new List<FeedbackProcess> {
                             feedbackProcess
                         };
