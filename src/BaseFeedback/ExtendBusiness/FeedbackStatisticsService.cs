@@ -163,11 +163,11 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             // Every call copies the template to its own working file, named with a new Guid, so
             // exports that run at the same time do not share a file. The copy is deleted before
             // the method returns.
-            var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_don_vi.xlsx");
+            var templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_don_vi.xlsx");
             // Đường dẫn file mới
             var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_don_vi_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
-            File.Copy(tempFilePath, newFilePath, true);
+            File.Copy(templateFilePath, newFilePath, true);
             // Khởi tạo excel engine
             var excelEngine = new ExcelEngine();
             // The template copy is opened before the try block. A missing template or a locked
@@ -321,11 +321,11 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             var memoryStream = new MemoryStream();
             // Đường dẫn template
             string varWebRootPath = _environment.WebRootPath;
-            var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_linh_vuc.xlsx");
+            var templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_linh_vuc.xlsx");
             // Đường dẫn file mới
             var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_linh_vuc_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
-            File.Copy(tempFilePath, newFilePath, true);
+            File.Copy(templateFilePath, newFilePath, true);
             // Khởi tạo excel engine
             var excelEngine = new ExcelEngine();
             excelEngine.Excel.DefaultVersion = ExcelVersion.Xlsx;
@@ -360,10 +360,10 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             // This throws through to the catch block when Category is not a Guid.
                             // A blank Category, or one that is not among the fetched subject
                             // fields, takes the red placeholder branch.
-                            string categotyName = string.IsNullOrWhiteSpace(listData[i].Category) ? string.Empty : listAllCategory.FirstOrDefault(x => x.Id == Guid.Parse(listData[i].Category))?.Name;
-                            if (!string.IsNullOrWhiteSpace(listData[i].Category) && !string.IsNullOrWhiteSpace(categotyName))
+                            string categoryName = string.IsNullOrWhiteSpace(listData[i].Category) ? string.Empty : listAllCategory.FirstOrDefault(x => x.Id == Guid.Parse(listData[i].Category))?.Name;
+                            if (!string.IsNullOrWhiteSpace(listData[i].Category) && !string.IsNullOrWhiteSpace(categoryName))
                             {
-                                worksheet.Range[$"B{i + 6}"].Text = categotyName;
+                                worksheet.Range[$"B{i + 6}"].Text = categoryName;
                             }
                             else
                             {
@@ -442,11 +442,11 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             var memoryStream = new MemoryStream();
             // Đường dẫn template
             string varWebRootPath = _environment.WebRootPath;
-            var tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_trang_thai.xlsx");
+            var templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_thong_ke_phan_anh_theo_trang_thai.xlsx");
             // Đường dẫn file mới
             var newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_thong_ke_phan_anh_theo_trang_thai_virtual_{Guid.NewGuid()}.xlsx");
             // Copy tạo file mới dựa theo template
-            File.Copy(tempFilePath, newFilePath, true);
+            File.Copy(templateFilePath, newFilePath, true);
             // Khởi tạo excel engine
             var excelEngine = new ExcelEngine();
             excelEngine.Excel.DefaultVersion = ExcelVersion.Xlsx;
@@ -554,13 +554,13 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             // The paths stay empty unless typeReport is exactly "Object", "Category" or "Status",
             // a case-sensitive match. Any other value makes File.Copy throw before the try block,
             // so the caller receives an exception instead of null.
-            string tempFilePath = "";
+            string templateFilePath = "";
             string newFilePath = "";
             string ObjectName = "";
             string ColumnTypeStatus = "";
             if (typeReport.Equals("Object"))
             {
-                tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_don_vi.xlsx");
+                templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_don_vi.xlsx");
                 newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_don_vi_virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "ĐƠN VỊ";
                 // The per-unit and per-field templates use a single column H for the unit or the
@@ -569,20 +569,20 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             }
             else if (typeReport.Equals("Category"))
             {
-                tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_linh_vuc.xlsx");
+                templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_linh_vuc.xlsx");
                 newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_linh_vuc_virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "LĨNH VỰC";
                 ColumnTypeStatus = "I";
             }
             else if (typeReport.Equals("Status"))
             {
-                tempFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_trang_thai.xlsx");
+                templateFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", "Template_bao_cao_phan_anh_theo_trang_thai.xlsx");
                 newFilePath = Path.Combine(varWebRootPath, "ExcelTemplate", $"Template_bao_cao_phan_anh_theo_trang_thai.virtual_{Guid.NewGuid()}.xlsx");
                 ObjectName = "TRẠNG THÁI";
                 ColumnTypeStatus = "J";
             }
             // Copy tạo file mới dựa theo template
-            File.Copy(tempFilePath, newFilePath, true);
+            File.Copy(templateFilePath, newFilePath, true);
             // Khởi tạo excel engine
             var excelEngine = new ExcelEngine();
             excelEngine.Excel.DefaultVersion = ExcelVersion.Xlsx;
@@ -629,10 +629,10 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             worksheet.Range[$"C{i + 6}"].ColumnWidth = 45d;
                             // The address is taken from the record's metadata field named
                             // "Location". When that field is absent, the cell is left empty.
-                            var locationFeild = listData[i].MetadataContentObjs.FirstOrDefault(x => x.FieldName == "Location")?.FieldValues; // lấy địa chỉ
-                            if (locationFeild != null)
+                            var locationField = listData[i].MetadataContentObjs.FirstOrDefault(x => x.FieldName == "Location")?.FieldValues; // lấy địa chỉ
+                            if (locationField != null)
                             {
-                                worksheet.Range[$"D{i + 6}"].Text = locationFeild;
+                                worksheet.Range[$"D{i + 6}"].Text = locationField;
                             }
                             else
                             {
@@ -802,10 +802,10 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             // A named style that sets only Times New Roman at size 11, used for the title, the
             // total and the signature cells. Bold and alignment are applied per cell after it is
             // assigned.
-            IStyle styleCenter = workbook.Styles.Add("FontTimesNewRoman");
-            styleCenter.Font.FontName = "Times New Roman";
-            styleCenter.Font.Size = 11;
-            return styleCenter;
+            IStyle styleFontTimesNewRoman = workbook.Styles.Add("FontTimesNewRoman");
+            styleFontTimesNewRoman.Font.FontName = "Times New Roman";
+            styleFontTimesNewRoman.Font.Size = 11;
+            return styleFontTimesNewRoman;
         }
     }
 }

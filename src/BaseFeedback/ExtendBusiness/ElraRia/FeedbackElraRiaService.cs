@@ -111,13 +111,13 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness.ElraRia
                     // matches ObjectId.
                     if (feedback.Status == (int)StatusEnum.INPROCESS && !string.IsNullOrEmpty(feedback.Category) && !string.IsNullOrEmpty(feedback.ObjectId))
                     {
-                        var choosenItem = listOrgType?.FirstOrDefault(x => x.Id.ToString().Equals(feedback.ObjectId));
+                        var chosenItem = listOrgType?.FirstOrDefault(x => x.Id.ToString().Equals(feedback.ObjectId));
                         feedback.FeedbackProcesses = new List<FeedbackProcess> {
                                 new FeedbackProcess {
                                     Id = Guid.NewGuid(),
-                                    UserInfo = choosenItem?.Name,
+                                    UserInfo = chosenItem?.Name,
                                     StatusObj = StatusEnum.INPROCESS,
-                                    Content = choosenItem != null ? "Hệ thống đã tự động chuyển phản ánh tới đơn vị " + choosenItem?.Name : "Hệ thống đã tự động chuyển phản ánh tới đơn vị xử lý",
+                                    Content = chosenItem != null ? "Hệ thống đã tự động chuyển phản ánh tới đơn vị " + chosenItem?.Name : "Hệ thống đã tự động chuyển phản ánh tới đơn vị xử lý",
                                     ProcessTime = DateTime.UtcNow
                                 }
                         };
