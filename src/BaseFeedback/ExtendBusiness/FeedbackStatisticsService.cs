@@ -56,7 +56,10 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             // values occur. For example, a group of 5 with 2 NotProcessedYet, 1 InProcessing, 1
             // QuotedSolvedFeedback and 1 Processed gives TotalDrafts 2, TotalEditorial 2 and
             // TotalApproved 1.
-            var result = _feedbackService.ListAllAsync(applicationId, queryModel).ToList().GroupBy(x => new
+            // The query is deferred, so the grouping runs again each time the caller enumerates
+            // it. Ordering by IsNullOrWhiteSpace puts false before true, which sends records with
+            // no unit to the end and sorts the rest by ObjectId as a string.
+            return _feedbackService.ListAllAsync(applicationId, queryModel).ToList().GroupBy(x => new
             {
                 x.ObjectId
             })
@@ -71,10 +74,6 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 TotalDeleted = x.Where(z => z.Status == (int)StatusEnum.Deleted).Count()
             })
             .OrderBy(x => string.IsNullOrWhiteSpace(x.ObjectId)).ThenBy(x => x.ObjectId);
-            // The query is deferred, so the grouping runs again each time the caller enumerates
-            // it. Ordering by IsNullOrWhiteSpace puts false before true, which sends records with
-            // no unit to the end and sorts the rest by ObjectId as a string.
-            return result;
         }
         /// <summary>
         /// Thống kê theo lĩnh vực
@@ -86,7 +85,8 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
         {
             // This uses the same status buckets as the per-unit statistics, so the two exports
             // show matching columns. A record with a blank Category forms its own group.
-            var result = _feedbackService.ListAllAsync(applicationId, queryModel).ToList().GroupBy(x => new
+            // Records with no subject field sort last, and the others sort by the Category string.
+            return _feedbackService.ListAllAsync(applicationId, queryModel).ToList().GroupBy(x => new
             {
                 x.Category
             })
@@ -101,8 +101,6 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 TotalDeleted = x.Where(z => z.Status == (int)StatusEnum.Deleted).Count()
             })
             .OrderBy(x => string.IsNullOrWhiteSpace(x.Category)).ThenBy(x => x.Category);
-            // Records with no subject field sort last, and the others sort by the Category string.
-            return result;
 
         }
         /// <summary>
@@ -116,7 +114,8 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
             // The records are changed in place inside a lazy Select, so the switch runs only when
             // the result is enumerated. The mapping is safe to repeat, because no target value is
             // itself a source value.
-            var result = _feedbackService.ListAllAsync(applicationId, queryModel).ToList().Select(x =>
+            // Groups are ordered by the enum value of StatusObj.
+            return _feedbackService.ListAllAsync(applicationId, queryModel).ToList().Select(x =>
             {
                 // This merges the paired statuses, so that each pair becomes one bucket, just as
                 // the paired filters do in the other statistics. Values not listed here pass
@@ -142,8 +141,6 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                         StatusObj = x.Key.StatusObj,
                         TotalRecords = x.Count(),
                     }).OrderBy(x => x.StatusObj);
-            // Groups are ordered by the enum value of StatusObj.
-            return result;
         }
         /// <summary>
         /// Xuất thống kê theo đơn vị
@@ -286,7 +283,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 worksheet.Range[$"E{listData.Count + 9}:F{listData.Count + 9}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                 worksheet.Range[$"E{listData.Count + 10}:F{listData.Count + 10}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The engine is disposed before the stream, and the file is deleted only after
                 // both are closed. Deleting a file that is still open can throw on platforms that
@@ -414,7 +411,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                     worksheet.Range[$"E{listData.Count + 10}:F{listData.Count + 10}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 excelEngine.Dispose();
                 fileStream.Dispose();
@@ -521,7 +518,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 excelEngine.Dispose();
                 fileStream.Dispose();
@@ -603,7 +600,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 worksheet.Range["B1"].Text = queryModel.FromDate != null && queryModel.ToDate != null ? $"BÁO CÁO PHẢN ÁNH THEO {ObjectName} TỪ NGÀY {queryModel.FromDate.Value:dd/MM/yyyy} ĐẾN NGÀY {queryModel.ToDate.Value:dd/MM/yyyy} " : "BÁO CÁO PHẢN ÁNH THEO " + ObjectName;
                 worksheet.Range["B1"].CellStyle = styleFontTimesNewRoman;
                 worksheet.Range["B1"].CellStyle.Font.Bold = true;
-                worksheet.Range[$"B{1}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
+                worksheet.Range["B1"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                 if (listData != null)
                 {
                     if (listData.Count > 0)
@@ -620,7 +617,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                             worksheet.Range[$"A{i + 6}"].CellStyle = styleTableRow;
                             worksheet.Range[$"A{i + 6}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;// Center text in column A
                             // A null Subject leaves the cell empty.
-                            worksheet.Range[$"B{i + 6}"].Text = listData[i].Subject?.ToString();
+                            worksheet.Range[$"B{i + 6}"].Text = listData[i].Subject;
                             worksheet.Range[$"B{i + 6}"].CellStyle = styleTableRow;
                             // The column widths are set on every row, and the last value set wins.
                             worksheet.Range[$"B{i + 6}"].ColumnWidth = 40d;
@@ -761,7 +758,7 @@ namespace GALREVAN.BaseFeedback.ExtendBusiness
                 worksheet.Range[$"E{listData.Count + 9}:F{listData.Count + 9}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
                 worksheet.Range[$"E{listData.Count + 10}:F{listData.Count + 10}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenter;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The engine is disposed before the stream, and the working copy is deleted only
                 // after both are closed, so the delete does not hit an open file.
